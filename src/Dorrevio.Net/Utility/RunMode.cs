@@ -1,0 +1,9 @@
+namespace Dorrevio.Net.Utility
+{
+    public enum RunMode
+    {
+        Default,
+        DryRun,
+        Force
+    }
+}

@@ -1,3 +1,5 @@
+CREATE EXTENSION IF NOT EXISTS pgcrypto;
+
 CREATE TABLE AppUser (
     Username text PRIMARY KEY,
     PasswordHash text NOT NULL

@@ -19,7 +19,7 @@ namespace Dorrevio.Service.BillingService.Tests
             _mCloud = Process.Start(new ProcessStartInfo("python3", "../../../../stubs/cloud.py 8900 admin admin") { RedirectStandardOutput = true });
             Assert.Equal("listening", _mCloud.StandardOutput.ReadLine());
             Execute(@"TRUNCATE AppUser, BillingQueue RESTART IDENTITY;
-                INSERT INTO AppUser VALUES ('billing', encode(sha256('billing'), 'hex'));
+                INSERT INTO AppUser VALUES ('billing', crypt('billing', gen_salt('bf')));
                 INSERT INTO BillingQueue (BillingEventId, BillingEventMessage, DomainUsernameId, ServerDatacenter, HostServerId) VALUES
                 ('e1', '<entry>1</entry>', 1, 'DFW', 's1'), ('e2', 'not xml', 2, 'DFW', 's2'),
                 ('e3', '<entry>3</entry>', 3, 'DFW', 'InvalidCloudServer'), ('e4', '<entry>4</entry>', 4, 'ORD', 's4')");
@@ -100,7 +100,7 @@ namespace Dorrevio.Service.BillingService.Tests
             var (code, stderr) = Run("-n -f");
             Assert.Equal(1, code);
             Assert.Contains("Conflicting options", stderr);
-            Execute("UPDATE AppUser SET PasswordHash = encode(sha256('other'), 'hex')");
+            Execute("UPDATE AppUser SET PasswordHash = crypt('other', gen_salt('bf'))");
             (code, stderr) = Run("-f");
             Assert.Equal(1, code);
             Assert.Contains("Unable to authenticate Billing service user.", stderr);

@@ -13,7 +13,7 @@ namespace Dorrevio.Net.Managers.Authentication
             return new LoginData
             {
                 IsAuthenticated = connection.ExecuteScalar<bool>(
-                    "SELECT EXISTS (SELECT 1 FROM AppUser WHERE Username = @Username AND PasswordHash = encode(sha256(convert_to(@Password, 'UTF8')), 'hex'))",
+                    "SELECT EXISTS (SELECT 1 FROM AppUser WHERE Username = @Username AND PasswordHash = crypt(@Password, PasswordHash))",
                     credential)
             };
         }

@@ -46,7 +46,7 @@ namespace Dorrevio.Service.BillingService
                 {
                     pcount += 1;
                     string prefix = $"({pcount}/{billingEvents.Count})";
-                    string prefix2 = "Sending billing event " + billingEvent.BillingEventId;
+                    string action = "Sending billing event " + billingEvent.BillingEventId;
 
                     if (string.IsNullOrWhiteSpace(billingEvent.HostServerId) || billingEvent.HostServerId == Net.Models.Billing.BillingEvent.InvalidCloudServer)
                     {
@@ -56,11 +56,11 @@ namespace Dorrevio.Service.BillingService
 
                     if (mode == RunMode.DryRun)
                     {
-                        log.Info($"{prefix} (not) {prefix2} (dry run)");
+                        log.Info($"{prefix} (not) {action} (dry run)");
                     }
                     else
                     {
-                        log.Info($"{prefix} {prefix2}");
+                        log.Info($"{prefix} {action}");
 
                         BillingEventVM billingEventVm = new BillingEventVM()
                         {

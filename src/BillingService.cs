@@ -1,6 +1,8 @@
 using Dorrevio.Net.Billing;
 using Dorrevio.Net.ExternalAPIs.Gallerel;
+using Dorrevio.Net.ExternalAPIs.Gallerel.CloudAuth.V2;
 using Dorrevio.Net.Managers.Authentication;
+using Dorrevio.Net.Models.Billing;
 using Dorrevio.Net.Models.Security.Authentication;
 using Dorrevio.Net.Settings;
 using Dorrevio.Net.Utility;
@@ -25,7 +27,7 @@ namespace Dorrevio.Service.BillingService
             try
             {
                 log.Info($"Scanning queued billing events for processing..");
-                List<Net.Models.Billing.BillingEventNotifier> billingEvents = Net.Billing.BillingManager.GetQueuedBillingEvents();
+                List<BillingEventNotifier> billingEvents = BillingManager.GetQueuedBillingEvents();
 
                 if (billingEvents == null || billingEvents.Count == 0)
                 {
@@ -39,7 +41,7 @@ namespace Dorrevio.Service.BillingService
 
                 log.Info($"Getting auth token for Atom Hopper Service!!");
 
-                string authAdminToken = Net.ExternalAPIs.Gallerel.CloudAuth.V2.PrivateCloudAuth_v2_0.GetAdminAuthToken(false);
+                string authAdminToken = PrivateCloudAuth_v2_0.GetAdminAuthToken(false);
 
                 int pcount = 0;
                 foreach (var billingEvent in billingEvents)
@@ -48,7 +50,7 @@ namespace Dorrevio.Service.BillingService
                     string prefix = $"({pcount}/{billingEvents.Count})";
                     string action = "Sending billing event " + billingEvent.BillingEventId;
 
-                    if (string.IsNullOrWhiteSpace(billingEvent.HostServerId) || billingEvent.HostServerId == Net.Models.Billing.BillingEvent.InvalidCloudServer)
+                    if (string.IsNullOrWhiteSpace(billingEvent.HostServerId) || billingEvent.HostServerId == BillingEvent.InvalidCloudServer)
                     {
                         log.Info("Skipping billing event " + billingEvent.BillingEventId + " (host server id not found)");
                         continue;

@@ -26,7 +26,7 @@ namespace Dorrevio.Service.BillingService
 
             try
             {
-                log.Info($"Scanning queued billing events for processing..");
+                log.Info("Scanning queued billing events for processing..");
                 List<BillingEventNotifier> billingEvents = BillingManager.GetQueuedBillingEvents();
 
                 if (billingEvents == null || billingEvents.Count == 0)
@@ -39,7 +39,7 @@ namespace Dorrevio.Service.BillingService
 
                 CheckPrompt(mode, billingEvents.Count);
 
-                log.Info($"Getting auth token for Atom Hopper Service!!");
+                log.Info("Getting auth token for Atom Hopper Service!!");
 
                 string authAdminToken = PrivateCloudAuth_v2_0.GetAdminAuthToken(false);
 

@@ -34,7 +34,7 @@ namespace Dorrevio.Service.BillingService
             _mConfigName = _opts.ConfigName;
             if (!string.IsNullOrEmpty(_mConfigName) && !File.Exists(_mConfigName))
             {
-                log.Fatal($"No such file exists " + _mConfigName);
+                log.Fatal("No such file exists " + _mConfigName);
                 Environment.Exit(1);
                 return;
             }

@@ -16,7 +16,6 @@ namespace Dorrevio.Service.BillingService
         private static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
 
-        private static Options _mOptions;
         private static string _mConfigName = null;
         private static bool _mVerbose = false;
         private static bool _mDebug = false;
@@ -30,7 +29,6 @@ namespace Dorrevio.Service.BillingService
         /// <param name="_opts">Options param pased on the command line</param>
         private static void ParseOptions(Options _opts)
         {
-            _mOptions = _opts;
             _mConfigName = _opts.ConfigName;
             if (!string.IsNullOrEmpty(_mConfigName) && !File.Exists(_mConfigName))
             {

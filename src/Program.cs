@@ -39,8 +39,8 @@ namespace Dorrevio.Service.BillingService
             _mVerbose = _opts.Verbose;
             _mDebug = _opts.Debug;
 
-            if ((new List<bool>() { _opts.DryRun, _opts.Force, _opts.Interactive }
-                .Where(o => o == true)).Count() > 1)
+            if (new List<bool>() { _opts.DryRun, _opts.Force, _opts.Interactive }
+                .Count(o => o) > 1)
             {
                 string msg = "Conflicting options. Specify only one of " +
                     "--dryrun, --force, or --interactive. " +
